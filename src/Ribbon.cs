@@ -249,6 +249,14 @@ namespace Symenex.Ribbon
             return description;
         }
 
+        /// <summary>
+        /// The getEnabled callback that the markup names.
+        /// </summary>
+        public bool getEnabled(Microsoft.Office.Core.IRibbonControl control)
+        {
+            return GetEnabledWithCallback(control);
+        }
+
         private bool GetEnabledWithCallback(IRibbonControl control)
         {
             bool enabled = false;
@@ -832,6 +840,14 @@ namespace Symenex.Ribbon
             {
                 _ribbonUI.Invalidate();
             }
+        }
+
+        /// <summary>
+        /// The onAction callback that the markup names, for buttons and galleries.
+        /// </summary>
+        public void onAction(Microsoft.Office.Core.IRibbonControl control)
+        {
+            TriggerOnActionMethod(control);
         }
 
         private void TriggerOnActionMethod(Microsoft.Office.Core.IRibbonControl control)
