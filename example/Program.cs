@@ -75,10 +75,11 @@ namespace Symenex.Ribbon.Example
         {
             string id = element.GetAttribute("id");
             RibbonControl control = new RibbonControl(id, null);
+            int count = -1;
             foreach (XmlAttribute attribute in element.Attributes)
             {
-                MethodInfo method = _ribbon.GetType().GetMethod(attribute.Value);
-                if (!attribute.Value.StartsWith("get") || method == null)
+                MethodInfo method = attribute.Value.StartsWith("get") ? _ribbon.GetType().GetMethod(attribute.Value) : null;
+                if (method == null)
                     continue;
 
                 if (method.GetParameters().Length == 1)
@@ -87,8 +88,9 @@ namespace Symenex.Ribbon.Example
                     continue;
                 }
 
-                // An item callback, asked for each item below the control's count.
-                int count = element.HasAttribute("getItemCount") ? _ribbon.getItemCount(control) : 0;
+                // An item callback, asked for each item below the control's count, counted once.
+                if (count < 0)
+                    count = element.HasAttribute("getItemCount") ? _ribbon.getItemCount(control) : 0;
                 if (attribute.Name == "getItemID")
                     _itemIDsShown[id] = new List<string>();
                 for (int index = 0; index < count; index++)
