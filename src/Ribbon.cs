@@ -62,8 +62,10 @@ namespace Symenex.Ribbon
                 {
                     ArrayList arrListFiles = new ArrayList();
                     string dataFileLocation = Helpers.ResolveFilePath("SymenexEE.xml");
-                    _xmlDocumentPanes = new XmlDocument();
-                    _xmlDocumentPanes.Load(dataFileLocation);
+                    // Cached only once loaded, so a missing or malformed file is read again next time.
+                    XmlDocument xmlDocumentPanes = new XmlDocument();
+                    xmlDocumentPanes.Load(dataFileLocation);
+                    _xmlDocumentPanes = xmlDocumentPanes;
 
                     // The static element and the helper's copy are only set on the first load. The
                     // setter below always replaces both.
