@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.XPath;
 using System.Drawing;
-using math = System.Math;
 
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Word;
