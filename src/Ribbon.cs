@@ -59,7 +59,6 @@ namespace Symenex.Ribbon
             {
                 if (_xmlDocumentPanes == null)
                 {
-                    ArrayList arrListFiles = new ArrayList();
                     string dataFileLocation = Helpers.ResolveFilePath("SymenexEE.xml");
                     // Cached only once loaded, so a missing or malformed file is read again next time.
                     XmlDocument xmlDocumentPanes = new XmlDocument();
